@@ -1,0 +1,76 @@
+using UnityEngine;
+
+/// <summary>
+/// Health bar that follows a unit on screen and scales its stripe by current over max energy.
+/// </summary>
+public class EnergyObject : MonoBehaviour {
+	protected float fullEnergyWidth;
+	protected MapUnitGroup mapUnit;
+	public UIButton energyStripe;
+	protected GUIController guiController;
+	protected UIPanel energyPanel;
+	
+	protected bool shown;
+
+	protected float energyObjectDestroyTimeout = 0.5f;
+
+	
+	private float getFactor() {
+		// A max energy of zero gives infinity or NaN for the width.
+		return mapUnit.getCurrentEnergy() / mapUnit.getMaxEnergy();	
+	}
+	
+	public void showEnergyIndicator(GUIController guiCont, MapUnitGroup un) {
+		guiController = guiCont;
+		mapUnit = un;
+		// The stripe's width at this moment is kept as the full width, so it must be full-size
+		// when this is called.
+		fullEnergyWidth = energyStripe.width;
+		float temp = getFactor();
+		energyStripe.width = temp;
+		
+		energyPanel = GetComponent<UIPanel>();
+		energyPanel.BringIn();
+		shown = true;
+	}
+	
+	public void setValue(MapUnitGroup un) {
+		mapUnit = un;
+		// Reads the current width as full again, so calling this after the stripe has shrunk
+		// shortens the full width each time.
+		fullEnergyWidth = energyStripe.width;
+		float temp = getFactor();
+		energyStripe.width = temp;
+		energyStripe.SetSize(temp*fullEnergyWidth,energyStripe.height);
+		shown = true;
+	}
+	
+	public void hideIndicator() {
+		energyPanel.Dismiss();
+		shown = false;
+		// Delayed so the dismiss transition can play before the object goes away.
+		Destroy(gameObject,energyObjectDestroyTimeout);
+	}
+	
+	protected void updatePosition() {
+		if (mapUnit != null) {
+			if (guiController != null) {
+				transform.position = guiController.getEnergyIndicatorPosition(mapUnit);
+			}
+		}
+		else {
+			if (guiController != null) {
+				hideIndicator();	
+			}
+		}
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		if (shown) {
+			updatePosition();
+			float temp = getFactor();
+			energyStripe.SetSize(temp*fullEnergyWidth,energyStripe.height);
+		}
+	}
+}
