@@ -3,6 +3,8 @@ using Pathfinding;
 using System;
 using System.Collections.Generic;
 
+public enum AIUnitRole { NOT_SET, ATTACKER, DEFENDER }
+
 public class AIMapUnitGroup : MapUnitGroup {
 
 	public Transform targetTransform;

@@ -1,5 +1,13 @@
 using UnityEngine;
 
+public class DraggedItemData {
+	public TechnologyType type;
+
+	public DraggedItemData(TechnologyType type) {
+		this.type = type;
+	}
+}
+
 /// <summary>
 /// A draggable upgrade item with a counter; a drag takes one from the count and a cancel gives it
 /// back.

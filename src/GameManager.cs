@@ -3,6 +3,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
+public delegate void DataExportHandler(string data);
+public delegate void PurchaseSuccessHandler(int value);
+public delegate void ActionClickHandler();
+
 public class GameManager: MonoBehaviour
 {
 	protected static GameManager gameManager;
@@ -28,7 +32,7 @@ public class GameManager: MonoBehaviour
 	
 	public int freeVersion = 0;
 	
-	protected string serverUrl = "http://game-server.example/drawwars/server/server_req.php";
+	public string serverUrl = "http://game-server.example/drawwars/server/server_req.php";
 	
 	public int[] firstLevelForCampaign;
 	public int[] introForCampaign;

@@ -3,6 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+public enum MapUnitState { AWAITING_ORDER, DRAWING_PATH, ORDER_GIVEN, MOVING, MOVE_PAUSED, DESTROYED }
+
 public class MapUnitGroup : MonoBehaviour {
 
 	public UnitData unitData;

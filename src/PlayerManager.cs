@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using JsonFx.Json;
 
 /// <summary>
 /// Holds one side's unit groups, win condition, and its PlayerManagerData for money, experience and

@@ -1,7 +1,6 @@
 using UnityEngine;
-using JsonFx.Json;
 
-public enum PlayerColor { BLUE, RED};
+public enum PlayerColor { GREEN, RED};
 
 /// <summary>
 /// A side's persistent state; prefs keys are built as base key, "|", optional index, "|", color

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public enum TechnologyType { ARMOR, SIGHT_RANGE, AMMO_RELOAD, BULLET_DAMAGE, MOVEMENT_SPEED, ARTTILLERY_DAMAGE, FUEL, INITIAL_ENERGY };
+public enum TechnologyType { MINE, FOG, BOMBS, HEALT, INFANTRY, WEHICLES, PLANES, BUILDINGS };
 
 /// <summary>
 /// Per-technology levels starting at 1, one slot per TechnologyType member in declaration order.

@@ -1,5 +1,7 @@
 using UnityEngine;
 
+public enum UnitType { INFANTRY, WEHICLE, PLANE, BUILDING, MINE, AIR_RAID }
+
 /// <summary>
 /// Unit stats; a full hit strength is spread over shootFrequency shots per SHOOT_CYCLE_TIME.
 /// </summary>
