@@ -91,7 +91,7 @@ namespace UnityEngine
 		}
 
 		internal static void Reload() {
-			store = path != null && File.Exists(path) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(path)) : new Store();
+			store = path != null && File.Exists(path) && new FileInfo(path).Length > 0 ? JsonSerializer.Deserialize<Store>(File.ReadAllText(path)) : new Store();
 		}
 
 		static void Save() {
