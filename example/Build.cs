@@ -6,7 +6,12 @@ static class Build
 {
 	public static GameObject Obj(string name, Transform parent) {
 		GameObject go = new GameObject(name);
-		if (parent != null) go.transform.parent = parent;
+		if (parent != null) {
+			go.transform.parent = parent;
+			go.transform.localPosition = Vector3.zero;
+			go.transform.localRotation = Quaternion.identity;
+			go.transform.localScale = Vector3.one;
+		}
 		return go;
 	}
 

@@ -331,6 +331,7 @@ namespace UnityEngine
 			GameObject src = original as GameObject ?? ((Component)original).go;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			GameObject copy = CloneTree(src, map);
+			copy.objName += "(Clone)";
 			foreach (KeyValuePair<Object, Object> p in map) {
 				if (p.Key is Component && !(p.Key is Transform)) CopyFields(p.Key, p.Value, map);
 			}
