@@ -185,6 +185,7 @@ static class BattleScene
 		MapUnitGroup humanBase = Unit("GreenBase", human.transform, kit, Kind.Base, new Vector3(0, 0, -4), false);
 		Unit("GreenInfantry", human.transform, kit, Kind.Infantry, new Vector3(-3, 0, -1), false);
 		Unit("GreenTank", human.transform, kit, Kind.Tank, new Vector3(3, 0, -1), false);
+		Unit("GreenTank2", human.transform, kit, Kind.Tank, new Vector3(6, 0, -2), false);
 		MapUnitGroup aiBase = Unit("RedBase", ai.transform, kit, Kind.Base, new Vector3(0, 0, 16), true);
 		Unit("RedInfantry", ai.transform, kit, Kind.Infantry, new Vector3(-3, 0, 12), true);
 		Unit("RedTank", ai.transform, kit, Kind.Tank, new Vector3(3, 0, 12), true);
@@ -531,6 +532,12 @@ static class BattleScene
 				sb.Append(string.Format("  {0} {1} at ({2:F1}, {3:F1}) screen ({4:F0}, {5:F0}) energy {6:F1}/{7:F1} {8}{9}{10}\n",
 					u.getUnitType(), u.name, p.x, p.z, s.x, s.y, u.getCurrentEnergy(), u.getMaxEnergy(), state.GetValue(u),
 					u.isAttacking() ? " attacking" : "", u.isEnergyShown() ? " health-bar" : ""));
+			}
+			foreach (UnitBezierPath path in side.GetComponentsInChildren<UnitBezierPath>()) {
+				if (!path.visible || path.lineRenderer.points.Count == 0) continue;
+				Vector3 a = path.lineRenderer.points[0], b = path.lineRenderer.points[path.lineRenderer.points.Count - 1];
+				sb.Append(string.Format("  path of {0}: {1} points from ({2:F1}, {3:F1}) to ({4:F1}, {5:F1})\n", path.transform.parent == side.transform ? "a moving unit" : path.transform.parent.name,
+					path.lineRenderer.points.Count, a.x, a.z, b.x, b.z));
 			}
 		}
 	}
