@@ -234,6 +234,7 @@ static class BattleScene
 		unit.unitData = kit.data[(int)kind];
 		unit.manpower = kind == Kind.Infantry ? 3 : 1;
 		unit.isLeftSideUnit = !ai;
+		unit.playerColor = ai ? PlayerColor.RED : PlayerColor.GREEN;
 		unit.pathPrefab = ai ? kit.hiddenPath : kit.shownPath;
 		unit.iconModel = Obj("Icon", go.transform);
 		GameObject select = Obj("Select", go.transform, new Vector3(0, 0.5f, 0));
