@@ -91,6 +91,8 @@ public class Game
 
 	public void Frames(int count) {
 		for (int i = 0; i < count && !Ended; i++) {
+			// While the network is busy the frames keep real time, so an answer can come.
+			if (EngineHost.RequestsInFlight > 0) System.Threading.Thread.Sleep((int)(FrameTime * 1000));
 			EngineHost.Frame(FrameTime);
 			if (EngineHost.QuitRequested) {
 				output.WriteLine("The game has quit.");

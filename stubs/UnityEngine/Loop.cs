@@ -21,6 +21,9 @@ namespace UnityEngine
 		/// <summary>Runs one frame of the given length (in real seconds).</summary>
 		public static void Frame(float seconds) { Loop.Frame(seconds); }
 
+		/// <summary>Web requests under way; real time has to pass for them.</summary>
+		public static int RequestsInFlight { get { return WWW.inFlight; } }
+
 		public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
 
 		/// <summary>Sets the file PlayerPrefs lives in and reads it.</summary>

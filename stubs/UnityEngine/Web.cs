@@ -21,7 +21,10 @@ namespace UnityEngine
 		readonly Task<string> request;
 		string failure;
 
+		internal static int inFlight;
+
 		public WWW(string url, WWWForm form) {
+			System.Threading.Interlocked.Increment(ref inFlight);
 			request = Post(url, form);
 		}
 
@@ -34,6 +37,8 @@ namespace UnityEngine
 			} catch (System.Exception e) {
 				failure = e.Message;
 				return string.Empty;
+			} finally {
+				System.Threading.Interlocked.Decrement(ref inFlight);
 			}
 		}
 
