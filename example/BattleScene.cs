@@ -169,9 +169,9 @@ static class BattleScene
 
 	static GameObject Battlefield(Transform parent, Kit kit) {
 		GameObject field = Obj("Battlefield", parent);
-		GameObject ground = Obj("Ground", field.transform, new Vector3(0, -0.5f, 20));
+		GameObject ground = Obj("Ground", field.transform, new Vector3(0, -0.5f, 9));
 		ground.layer = GameEngine.GROUND_LAYER;
-		Box(ground, new Vector3(100, 1, 70));
+		Box(ground, new Vector3(60, 1, 42));
 		ground.AddComponent<GroundColliderScript>();
 		GameObject rock = Obj("Rock", field.transform, new Vector3(-7, 0.75f, 4));
 		rock.layer = GameEngine.OBSTACLE_LAYER;
@@ -269,7 +269,7 @@ static class BattleScene
 		GameObject bomb = Projectile("Bomb", holder, explosion, raidData, 2f);
 		bomb.layer = GameEngine.PROJECTILE_LAYER;
 		Box(bomb, new Vector3(0.3f, 0.3f, 0.3f));
-		bomb.AddComponent<Rigidbody>();
+		bomb.AddComponent<Rigidbody>().useGravity = false;
 		gm.airRaidPrefab = Obj("AirRaid", holder);
 		gm.airRaidPrefab.AddComponent<AirRaidHandler>().bombPrefab = bomb;
 
@@ -384,7 +384,7 @@ static class BattleScene
 		DraggedGUIItem item = go.AddComponent<DraggedGUIItem>();
 		item.itemType = type;
 		item.iconButton = Button(type + "Icon", go.transform);
-		item.labelText = Text("Count", go.transform);
+		item.labelText = Text(type + "Count", go.transform);
 		item.buttonPrefab = Panel(type + "Button", prefabs, true).gameObject;
 		item.buttonPrefab.AddComponent<UIButton>().isDraggable = true;
 		item.draggedButton = Panel(type + "Button", go.transform, true).gameObject.AddComponent<UIButton>();
@@ -442,10 +442,10 @@ static class BattleScene
 			e.technologyType = type;
 			e.isSpecialTechnology = special;
 			e.firstPrice = special ? prices[i] : 0;
-			e.levelItem = Text("Level", e.transform);
-			e.levelPrice = Text("Price", e.transform);
-			e.numberItems = Text("Count", e.transform);
-			e.infoText = Text("Info", e.transform);
+			e.levelItem = Text(Name(type) + "Level", e.transform);
+			e.levelPrice = Text(Name(type) + "Price", e.transform);
+			e.numberItems = Text(Name(type) + "Count", e.transform);
+			e.infoText = Text(Name(type) + "Info", e.transform);
 			Button("Upgrade" + Name(type), e.transform, e, "tryUpgradingItem");
 			if (special) Button("Buy" + Name(type), e.transform, e, "tryBuyingItem");
 			s.shopPlayerElements[i] = e;

@@ -133,9 +133,11 @@ public class Game
 		}
 	}
 
-	// A control can be tapped when it and every panel above it are shown.
+	// A control can be tapped when it and every panel above it are shown, and it is not in a
+	// page parked off-screen.
 	static bool Shown(Transform t) {
 		for (; t != null; t = t.parent) {
+			if (t.localPosition == BattleScene.Hidden) return false;
 			UIPanel p = t.GetComponent<UIPanel>();
 			if (p != null && !p.broughtIn) return false;
 		}
@@ -233,7 +235,7 @@ public class Game
 
 	static void Describe(Transform t, StringBuilder sb, bool top) {
 		if (!top && t.GetComponent<UIPanel>() != null) return;
-		if (!t.gameObject.activeInHierarchy) return;
+		if (!t.gameObject.activeInHierarchy || t.localPosition == BattleScene.Hidden) return;
 		SpriteText text = t.GetComponent<SpriteText>();
 		if (text != null && text.Text.Length > 0) sb.Append("  " + text.name + ": \"" + text.Text.Replace("\n", "\\n") + "\"\n");
 		if (!top && t.childCount == 0 && t.GetComponentsInChildren<Component>().Length == 1) sb.Append("  (" + t.name + ")\n");

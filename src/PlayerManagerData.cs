@@ -157,8 +157,9 @@ public class PlayerManagerData  {
         if (money >= price) {
             money -= price;
             increaseSpecialItemNumber(type, 1);
-            // The new counter is saved at once, but the spent money is not persisted here.
+            // The new counter and the spent money are saved at once.
             PlayerPrefs.SetInt(SPECIAL_COUNTER_KEY + separator + ((int)type) + separator + fraction, specialTechnologyCounters[((int)type)]);
+            persistMoney(fraction);
             return true;
         }
 

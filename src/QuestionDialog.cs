@@ -43,23 +43,23 @@ public class QuestionDialogScript : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The callback runs before the panel is dismissed, so it can open another dialog before this
-	/// one slides out.
+	/// The panel is dismissed before the callback runs, so the callback can bring this dialog in
+	/// again with a new question.
 	/// </summary>
 	private void onOkClicked(IUIObject ob) {
+		dismissDialog();
+		
 		if(onConfirmDial!=null) {
 			onConfirmDial();
 		}
-		
-		dismissDialog();
 	}
 	
 	private void onCancelClicked(IUIObject ob) {
+		dismissDialog();
+		
 		if(onCancelDial!=null) {
 			onCancelDial();
 		}
-		
-		dismissDialog();
 	}
 	
 	private void dismissDialog() {

@@ -1,0 +1,232 @@
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The battle's screens: shop, special items, options and pause, tutorial, camera tilt.
+public class ScreensTests
+{
+	readonly string prefs = Host.NewPrefs();
+	static readonly int Level2 = Game.FirstLevelIndex(0) + 1;
+
+	static Vector2 Screen(Vector3 p) { return Camera.mainCamera.WorldToScreenPoint(p); }
+	static int Money() { return GameManager.findGameManager().getPlayerManagerData(PlayerColor.GREEN).money; }
+
+	static bool Slowed(MapUnitGroup u) {
+		return (bool)typeof(MapUnitGroup).GetField("slowingDown", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(u);
+	}
+
+	[Fact]
+	public void TheShopUpgradesAndSellsForMoneyRememberedAndOffersMoreMoneyWhenShort() {
+		Game game = Host.Start(prefs, level: Level2);
+		game.Press("ShopButton");
+		string look = game.Look();
+		Assert.Contains("ShopMoney: \"MONEY: $200\"", look);
+		Assert.Contains("InfantryLevel: \"LEVEL 1\"\n  InfantryPrice: \"UPGRADE: $60\"", look);
+		Assert.DoesNotContain("MineCount", look);
+		game.Press("UpgradeInfantry");
+		game.Press("EquipmentTab");
+		game.Press("BuyMine");
+		look = game.Look();
+		Assert.Contains("ShopMoney: \"MONEY: $120\"", look);
+		Assert.Contains("MineCount: \"3\"", look);
+		Assert.DoesNotContain("InfantryLevel", look);
+
+		game = Host.Start(prefs, level: Level2);
+		game.Press("ShopButton");
+		look = game.Look();
+		Assert.Contains("ShopMoney: \"MONEY: $120\"", look);
+		Assert.Contains("InfantryLevel: \"LEVEL 2\"\n  InfantryPrice: \"UPGRADE: $90\"", look);
+		game.Press("UpgradeWehicles");
+		game.Press("UpgradeWehicles");
+		Assert.Contains("DO YOU WANT TO GET MORE MONEY?", game.Look());
+		Assert.Equal(60, Money());
+		game.Press("Yes");
+		Assert.Contains("RATE 5 DRAW WARS TO EARN $1000", game.Look());
+		game.Press("Yes");
+		Assert.Contains("market://details?id=com.example.drawwars", EngineHost.OpenedUrls);
+		game.Wait(1.1f);
+		Assert.Equal(1060, Host.Engine().getNormalPlayerManager().getMoney());
+
+		game.Press("GetForFree");
+		game.Wait(2.1f);
+		Assert.Contains("OFFER COMPLETED.", game.Look());
+	}
+
+	[Fact]
+	public void SpyCostsAHundredAndInAppPurchasesNeverGoThrough() {
+		Game game = Host.Start(prefs, level: Level2);
+		game.Press("ShopButton");
+		game.Press("SpyTab");
+		Assert.Contains("IT COSTS $100, ARE YOU SURE", game.Look());
+		game.Press("Yes");
+		string look = game.Look();
+		Assert.Contains("YourInfantry: \"LEVEL 1\"\n  EnemyInfantry: \"LEVEL 1\"", look);
+		Assert.Contains("ShopMoney: \"MONEY: $100\"", look);
+		game.Press("TechnologiesTab");
+		game.Press("SpyTab");
+		game.Press("Yes");
+		Assert.Contains("DO YOU WANT TO GET MORE MONEY?", game.Look());
+		game.Press("No");
+
+		game.Press("InAppsTab");
+		Assert.Contains("SORRY, IAPS ARE NOT INITIALIZED YET", game.Look());
+		game.Press("Purchase1");
+		GameEngine engine = Host.Engine();
+		engine.performInAppBuy(0, engine.inAppSuccess, engine.inAppFailure);
+		Assert.Contains("SORRY, THERE ARE SOME CONNECTION PROBLEMS", game.Look());
+		Assert.Equal(100, engine.getNormalPlayerManager().getMoney());
+	}
+
+	[Fact]
+	public void ClosingTheShopUpdatesTheItemButtonsAndReturnsToTheEndPanel() {
+		Game game = Host.Start(prefs, level: Level2);
+		game.Press("ShopButton");
+		game.Press("EquipmentTab");
+		game.Press("BuyFog");
+		Assert.Contains("FOGCount: \"2\"", game.Look());
+		game.Press("CloseShop");
+		Assert.Contains("FOGCount: \"3\"", game.Look());
+
+		Host.Engine().handlePlayerLost();
+		game.Press("LostShop");
+		Assert.DoesNotContain("[LevelLost]", game.Look());
+		game.Press("CloseShop");
+		Assert.Contains("[LevelLost]", game.Look());
+	}
+
+	[Fact]
+	public void AMineIsLaidBlinksAndBlowsUnderAnEnemyAndCountsAreKept() {
+		Game game = Host.Start(prefs, level: Level2);
+		game.Run("drop mine " + (int)Screen(new Vector3(1.5f, 0, 4)).x + " " + (int)Screen(new Vector3(1.5f, 0, 4)).y);
+		GameObject mine = GameObject.Find("Mine(Clone)");
+		Assert.Equal(1.5f, mine.transform.position.x, 1);
+		MineAnimator blink = mine.GetComponentsInChildren<MineAnimator>()[0];
+		bool first = blink.minesRenderers[0].enabled;
+		game.Wait(0.5f);
+		Assert.NotEqual(first, blink.minesRenderers[0].enabled);
+		Assert.Contains("MINECount: \"1\"", game.Look());
+		Assert.Equal(1, PlayerPrefs.GetInt("DW_COUNTER|0|GREEN", 0));
+
+		game.Run("drop fog 10 635");
+		Assert.Contains("FOGCount: \"2\"", game.Look());
+		Assert.Null(GameObject.Find("Fog(Clone)"));
+
+		game.Run("drop mine 480 300");
+		Assert.Contains("button MINEIcon (disabled)\n  MINECount: \"0\"", game.Look());
+		game.Press("GO");
+		MapUnitGroup redTank = Host.Unit("RedTank");
+		Assert.True(game.WaitFor(() => redTank.getCurrentEnergy() < 30, 15));
+		game.Wait(2.1f);
+		Assert.True(mine == null);
+	}
+
+	[Fact]
+	public void FogSlowsTheUnitsInItStopsTheirAttacksAndLifts() {
+		Game game = Host.Start(prefs, level: Level2);
+		game.Press("GO");
+		MapUnitGroup tank = Host.Unit("GreenTank");
+		game.Drag(Screen(tank.transform.position), Screen(new Vector3(-8, 0, -3)));
+		game.Run("drop fog " + (int)Screen(tank.transform.position).x + " " + (int)Screen(tank.transform.position).y);
+		Assert.NotNull(GameObject.Find("Fog(Clone)"));
+		Assert.True(game.WaitFor(() => Slowed(tank), 1));
+		Vector3 p = tank.transform.position;
+		game.Wait(1);
+		Assert.InRange(Vector3.Distance(p, tank.transform.position), 0.1f, 1.0f);
+		Assert.False(tank.checkAttackStart(Host.Unit("RedTank")));
+		Assert.True(game.WaitFor(() => GameObject.Find("Fog(Clone)") == null, 8));
+		Assert.False(Slowed(tank));
+	}
+
+	[Fact]
+	public void AnAirRaidHurtsWhatItHitsAndHealthHealsOwnUnitsWithTheirGuns() {
+		Game game = Host.Start(prefs, level: Level2);
+		game.Press("GO");
+		MapUnitGroup red = Host.Unit("RedTank");
+		Vector2 at = Screen(red.transform.position);
+		game.Run("drop bombs " + (int)at.x + " " + (int)at.y);
+		Assert.True(game.WaitFor(() => red.getCurrentEnergy() < 30, 3));
+		Assert.Contains("BOMBSCount: \"1\"", game.Look());
+
+		MapUnitGroup infantry = Host.Unit("GreenInfantry");
+		infantry.forceModelVisible();
+		game.Frames(1);
+		infantry.hurtBy(5, null);
+		ModelHandler model = infantry.GetComponentsInChildren<ModelHandler>()[0];
+		Assert.Equal(2, model.guns.Count(g => !g.isDestroyed()));
+		at = Screen(infantry.transform.position);
+		game.Run("drop healt " + (int)at.x + " " + (int)at.y);
+		Assert.Equal(10f, infantry.getCurrentEnergy());
+		Assert.Equal(3, model.guns.Count(g => g != null && !g.isDestroyed()));
+		Assert.NotNull(GameObject.Find("HealthEffect(Clone)"));
+		Assert.Contains("HEALTCount: \"1\"", game.Look());
+	}
+
+	[Fact]
+	public void OptionsPauseTheBattleAndEscapeResumesIt() {
+		Game game = Host.Start(prefs, level: Level2);
+		game.Drag("GreenTank", new Vector2(490, 480));
+		game.Press("GO");
+		game.Press("OptionsButton");
+		Assert.Contains("[Options]\n  radio MusicOn True\n  radio MusicOff False\n  radio SoundOn True", game.Look());
+		game.Wait(0.6f);
+		Assert.Equal(0f, Time.timeScale);
+		Vector3 p = Host.Unit("GreenTank").transform.position;
+		game.Wait(1);
+		Assert.Equal(p, Host.Unit("GreenTank").transform.position);
+		game.Press("MusicOff");
+		Assert.False(GameManager.findGameManager().audio.isPlaying);
+		game.Run("key escape");
+		Assert.Equal(1f, Time.timeScale);
+		Assert.DoesNotContain("[Options]", game.Look());
+		game.Wait(0.5f);
+		Assert.NotEqual(p, Host.Unit("GreenTank").transform.position);
+	}
+
+	[Fact]
+	public void TheTutorialPagesShowOverTheBattleWithItsButtonsHidden() {
+		Game game = Host.Start(prefs, level: Level2);
+		game.Press("OptionsButton");
+		game.Wait(0.6f);
+		game.Press("Tutorial");
+		string look = game.Look();
+		Assert.Contains("[TutorialPage1]", look);
+		Assert.DoesNotContain("[InGameButtons]", look);
+		Assert.DoesNotContain("[Options]", look);
+		game.Press("Next");
+		Assert.Contains("[TutorialPage2]", game.Look());
+		game.Press("Previous");
+		Assert.Contains("[TutorialPage1]", game.Look());
+		game.Press("TutorialBack");
+		look = game.Look();
+		Assert.DoesNotContain("[TutorialPage", look);
+		Assert.Contains("[InGameButtons]", look);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
+	public void HoldingAnArrowTiltsTheCameraWithinItsLimitsAndStopsAShake() {
+		Game game = Host.Start(prefs, level: Level2);
+		Transform container = Camera.mainCamera.transform.parent;
+		Transform icon = Host.Unit("GreenTank").transform.FindChild("TankIconGREEN(Clone)");
+		Vector3 iconAt = icon.position;
+		game.Run("hold up 0.5");
+		Assert.Equal(359f, container.eulerAngles.x, 1);
+		game.Run("hold down 0.3");
+		Assert.InRange(container.eulerAngles.x, 334f, 338f);
+		Assert.NotEqual(iconAt, icon.position);
+		float tilt = container.eulerAngles.x;
+		game.Wait(1);
+		Assert.Equal(tilt, container.eulerAngles.x, 2);
+		game.Run("hold down 2");
+		Assert.Equal(320f, container.eulerAngles.x, 1);
+
+		CameraHandler shake = Camera.mainCamera.GetComponent<CameraHandler>();
+		Vector3 rest = Camera.mainCamera.transform.position;
+		shake.playShock();
+		game.Frames(2);
+		Assert.NotEqual(rest, Camera.mainCamera.transform.position);
+		game.Run("hold up 0.1");
+		Assert.Equal(CameraHandler.CameraState.FIXED, (CameraHandler.CameraState)typeof(CameraHandler).GetField("currentState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(shake));
+	}
+}
