@@ -488,11 +488,11 @@ static class BattleScene
 		DraggedGUIItem item = null;
 		if (engine != null) {
 			foreach (DraggedGUIItem d in engine.guiController.draggedTechnologyButtons) {
-				if (d.itemType.ToString().Equals(itemName, StringComparison.OrdinalIgnoreCase)) item = d;
+				if (itemName.ToUpperInvariant().StartsWith(d.itemType.ToString())) item = d;
 			}
 		}
 		if (item == null) {
-			output.WriteLine("There is no special item " + itemName + " on screen (mine, fog, bombs, healt).");
+			output.WriteLine("There is no special item " + itemName + " on screen (mine, fog, bombs, health).");
 			return;
 		}
 		UIButton button = item.draggedButton;

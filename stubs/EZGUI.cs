@@ -107,8 +107,10 @@ public class UIRadioBtn : UIControl
 
 	// A tapped radio button turns on and the others under the same parent turn off.
 	public override void Tap() {
-		foreach (UIRadioBtn other in transform.parent.GetComponentsInChildren<UIRadioBtn>()) {
-			if (other.transform.parent == transform.parent) other.SetState((int)CONTROL_STATE.False);
+		if (transform.parent != null) {
+			foreach (UIRadioBtn other in transform.parent.GetComponentsInChildren<UIRadioBtn>()) {
+				if (other.transform.parent == transform.parent) other.SetState((int)CONTROL_STATE.False);
+			}
 		}
 		SetState((int)CONTROL_STATE.True);
 		base.Tap();

@@ -155,7 +155,7 @@ public class ScreensTests
 		ModelHandler model = infantry.GetComponentsInChildren<ModelHandler>()[0];
 		Assert.Equal(2, model.guns.Count(g => !g.isDestroyed()));
 		at = Screen(infantry.transform.position);
-		game.Run("drop healt " + (int)at.x + " " + (int)at.y);
+		game.Run("drop health " + (int)at.x + " " + (int)at.y);
 		Assert.Equal(10f, infantry.getCurrentEnergy());
 		Assert.Equal(3, model.guns.Count(g => g != null && !g.isDestroyed()));
 		Assert.NotNull(GameObject.Find("HealthEffect(Clone)"));

@@ -37,7 +37,7 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		internal static bool mouseNow, mouseBefore, mouseFrame, mouseFrameBefore;
+		internal static bool mouseNow, mouseFrame, mouseFrameBefore;
 		internal static readonly HashSet<KeyCode> keysNow = new HashSet<KeyCode>();
 		static HashSet<KeyCode> keysFrame = new HashSet<KeyCode>();
 		static HashSet<KeyCode> keysBefore = new HashSet<KeyCode>();
