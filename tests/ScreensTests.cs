@@ -211,15 +211,15 @@ public class ScreensTests
 		Transform icon = Host.Unit("GreenTank").transform.FindChild("TankIconGREEN(Clone)");
 		Vector3 iconAt = icon.position;
 		game.Run("hold up 0.5");
-		Assert.Equal(359f, container.eulerAngles.x, 1);
+		Assert.Equal(359f, container.rotation.eulerAngles.x, 1);
 		game.Run("hold down 0.3");
-		Assert.InRange(container.eulerAngles.x, 334f, 338f);
+		Assert.InRange(container.rotation.eulerAngles.x, 334f, 338f);
 		Assert.NotEqual(iconAt, icon.position);
-		float tilt = container.eulerAngles.x;
+		float tilt = container.rotation.eulerAngles.x;
 		game.Wait(1);
-		Assert.Equal(tilt, container.eulerAngles.x, 2);
+		Assert.Equal(tilt, container.rotation.eulerAngles.x, 2);
 		game.Run("hold down 2");
-		Assert.Equal(320f, container.eulerAngles.x, 1);
+		Assert.Equal(320f, container.rotation.eulerAngles.x, 1);
 
 		CameraHandler shake = Camera.mainCamera.GetComponent<CameraHandler>();
 		Vector3 rest = Camera.mainCamera.transform.position;

@@ -173,11 +173,6 @@ namespace UnityEngine
 			set { localRot = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles {
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		// Setting the parent keeps the world pose.
@@ -200,7 +195,6 @@ namespace UnityEngine
 		}
 
 		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int i) { return children[i]; }
 
 		public Transform FindChild(string childName) {
 			foreach (Transform t in children) {
