@@ -318,10 +318,8 @@ static class BattleScene
 
 		g.optionsPanel = Panel("Options", t);
 		Transform o = g.optionsPanel.transform;
-		Transform music = Obj("Music", o).transform;
-		g.musicBtns = new[] { Radio("MusicOn", music, engine, "switchMusicOn"), Radio("MusicOff", music, engine, "switchMusicOff") };
-		Transform sound = Obj("Sound", o).transform;
-		g.soundBtns = new[] { Radio("SoundOn", sound, engine, "switchSoundOn"), Radio("SoundOff", sound, engine, "switchSoundOff") };
+		g.musicBtns = OnOff("Music", o, engine);
+		g.soundBtns = OnOff("Sound", o, engine);
 		Button("Resume", o, engine, "hideOptions");
 		Button("LevelSelection", o, engine, "backToLevelSelection");
 		Button("Tutorial", o, engine, "showTutorialFromOptions");

@@ -52,6 +52,13 @@ static class Build
 		return Control<UIRadioBtn>(name, parent, script, method);
 	}
 
+	/// <summary>The on and off radio pair of a setting ("Music", "Sound"), tapping switchMusicOn and
+	/// so on.</summary>
+	public static UIRadioBtn[] OnOff(string setting, Transform parent, MonoBehaviour script) {
+		Transform pair = Obj(setting, parent).transform;
+		return new[] { Radio(setting + "On", pair, script, "switch" + setting + "On"), Radio(setting + "Off", pair, script, "switch" + setting + "Off") };
+	}
+
 	public static QuestionDialogScript Dialog(string name, Transform parent, bool withCancel) {
 		QuestionDialogScript d = Panel(name, parent).gameObject.AddComponent<QuestionDialogScript>();
 		d.messageLabel = Text("Message", d.transform);

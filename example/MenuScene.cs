@@ -73,10 +73,8 @@ static class MenuScene
 
 		c.optionsPanel = Panel("Options", root.transform);
 		Transform options = c.optionsPanel.transform;
-		Transform music = Obj("Music", options).transform;
-		c.musicBtns = new[] { Radio("MusicOn", music, c, "switchMusicOn"), Radio("MusicOff", music, c, "switchMusicOff") };
-		Transform sound = Obj("Sound", options).transform;
-		c.soundBtns = new[] { Radio("SoundOn", sound, c, "switchSoundOn"), Radio("SoundOff", sound, c, "switchSoundOff") };
+		c.musicBtns = OnOff("Music", options, c);
+		c.soundBtns = OnOff("Sound", options, c);
 		Button("Reset", options, c, "resetState");
 		Button("Import", options, c, "importData");
 		c.achievementsGUIObjects = new[] { Button("ViewAchievements", options, c, "viewAchievements").gameObject };

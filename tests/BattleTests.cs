@@ -56,7 +56,7 @@ public class BattleTests
 		Assert.True(game.WaitFor(() => Host.Unit("RedTankReinforcement(Clone)").isMoving(), 1));
 	}
 
-	static Vector2 Screen(float x, float z) { return Camera.mainCamera.WorldToScreenPoint(new Vector3(x, 0, z)); }
+	static Vector2 Screen(float x, float z) { return Host.At(new Vector3(x, 0, z)); }
 
 	[Fact]
 	public void UnitsInRangeFireHurtLoseGunsAndDieAndTheKillersArePaid() {

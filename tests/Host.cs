@@ -20,7 +20,10 @@ static class Host
 	public static MapUnitGroup Unit(string name) { return GameObject.Find(name).GetComponent<MapUnitGroup>(); }
 
 	/// <summary>Where a unit is on the screen.</summary>
-	public static Vector2 At(string unitName) { return Camera.mainCamera.WorldToScreenPoint(GameObject.Find(unitName).transform.position); }
+	public static Vector2 At(string unitName) { return At(GameObject.Find(unitName).transform.position); }
+
+	/// <summary>Where a point of the map is on the screen.</summary>
+	public static Vector2 At(Vector3 world) { return Camera.mainCamera.WorldToScreenPoint(world); }
 
 	public static void Drag(this Game game, string unitName, Vector2 to) { game.Drag(At(unitName), to); }
 

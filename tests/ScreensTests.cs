@@ -9,7 +9,6 @@ public class ScreensTests
 	readonly string prefs = Host.NewPrefs();
 	static readonly int Level2 = Game.FirstLevelIndex(0) + 1;
 
-	static Vector2 Screen(Vector3 p) { return Camera.mainCamera.WorldToScreenPoint(p); }
 	static int Money() { return GameManager.findGameManager().getPlayerManagerData(PlayerColor.GREEN).money; }
 
 	static bool Slowed(MapUnitGroup u) {
@@ -98,7 +97,7 @@ public class ScreensTests
 	[Fact]
 	public void AMineIsLaidBlinksAndBlowsUnderAnEnemyAndCountsAreKept() {
 		Game game = Host.Start(prefs, level: Level2);
-		game.Run("drop mine " + (int)Screen(new Vector3(1.5f, 0, 4)).x + " " + (int)Screen(new Vector3(1.5f, 0, 4)).y);
+		game.Drop("mine", Host.At(new Vector3(1.5f, 0, 4)));
 		GameObject mine = GameObject.Find("Mine(Clone)");
 		Assert.Equal(1.5f, mine.transform.position.x, 1);
 		MineAnimator blink = mine.GetComponentsInChildren<MineAnimator>()[0];
@@ -126,8 +125,8 @@ public class ScreensTests
 		Game game = Host.Start(prefs, level: Level2);
 		game.Press("GO");
 		MapUnitGroup tank = Host.Unit("GreenTank");
-		game.Drag(Screen(tank.transform.position), Screen(new Vector3(-8, 0, -3)));
-		game.Run("drop fog " + (int)Screen(tank.transform.position).x + " " + (int)Screen(tank.transform.position).y);
+		game.Drag(Host.At(tank.transform.position), Host.At(new Vector3(-8, 0, -3)));
+		game.Drop("fog", Host.At(tank.transform.position));
 		Assert.NotNull(GameObject.Find("Fog(Clone)"));
 		Assert.True(game.WaitFor(() => Slowed(tank), 1));
 		Vector3 p = tank.transform.position;
@@ -143,8 +142,8 @@ public class ScreensTests
 		Game game = Host.Start(prefs, level: Level2);
 		game.Press("GO");
 		MapUnitGroup red = Host.Unit("RedTank");
-		Vector2 at = Screen(red.transform.position);
-		game.Run("drop bombs " + (int)at.x + " " + (int)at.y);
+		Vector2 at = Host.At(red.transform.position);
+		game.Drop("bombs", at);
 		Assert.True(game.WaitFor(() => red.getCurrentEnergy() < 30, 3));
 		Assert.Contains("BOMBSCount: \"1\"", game.Look());
 
@@ -154,8 +153,8 @@ public class ScreensTests
 		infantry.hurtBy(5, null);
 		ModelHandler model = infantry.GetComponentsInChildren<ModelHandler>()[0];
 		Assert.Equal(2, model.guns.Count(g => !g.isDestroyed()));
-		at = Screen(infantry.transform.position);
-		game.Run("drop health " + (int)at.x + " " + (int)at.y);
+		at = Host.At(infantry.transform.position);
+		game.Drop("health", at);
 		Assert.Equal(10f, infantry.getCurrentEnergy());
 		Assert.Equal(3, model.guns.Count(g => g != null && !g.isDestroyed()));
 		Assert.NotNull(GameObject.Find("HealthEffect(Clone)"));
