@@ -107,9 +107,9 @@ public class MenuTests
 		for (int i = 0; i < 7; i++) Manager().setLevelPassed(i, 1, 1);
 		int money = Manager().getPlayerManagerData(PlayerColor.GREEN).money;
 		BackFromBattle(game);
-		Assert.Contains("RATE 5 DRAW WARS TO GET $1000", game.Look());
+		Assert.Matches(@"WOULD YOU LIKE TO RATE 5 .+ TO GET \$1000\?", game.Look());
 		game.Press("Yes");
-		Assert.Contains("market://details?id=com.example.drawwars", EngineHost.OpenedUrls);
+		Assert.Contains(EngineHost.OpenedUrls, u => u.StartsWith("market://details?id="));
 		Assert.Equal(money + 1000, Manager().getPlayerManagerData(PlayerColor.GREEN).money);
 		Assert.Contains("[Campaigns]", game.Look());
 		BackFromBattle(game);

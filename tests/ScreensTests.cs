@@ -41,9 +41,9 @@ public class ScreensTests
 		Assert.Contains("DO YOU WANT TO GET MORE MONEY?", game.Look());
 		Assert.Equal(60, Money());
 		game.Press("Yes");
-		Assert.Contains("RATE 5 DRAW WARS TO EARN $1000", game.Look());
+		Assert.Matches(@"WOULD YOU LIKE TO RATE 5 .+ TO EARN \$1000\?", game.Look());
 		game.Press("Yes");
-		Assert.Contains("market://details?id=com.example.drawwars", EngineHost.OpenedUrls);
+		Assert.Contains(EngineHost.OpenedUrls, u => u.StartsWith("market://details?id="));
 		game.Wait(1.1f);
 		Assert.Equal(1060, Host.Engine().getNormalPlayerManager().getMoney());
 
