@@ -67,9 +67,8 @@ public class AIPlayerManager : PlayerManager
         // attacker target.
         for (int j = 0; j < attackersNumber && defendersCandidats.Count > 0; j++)
         {
-            // Random.value can return 1.0, which would make index equal to Count; this relies on
-            // the truncated product staying below Count.
-            int index = (int)(UnityEngine.Random.value * defendersCandidats.Count);
+            // Random.value can return 1.0, which would make index equal to Count, so it is capped.
+            int index = Mathf.Min((int)(UnityEngine.Random.value * defendersCandidats.Count), defendersCandidats.Count - 1);
             AIMapUnitGroup el = (AIMapUnitGroup)defendersCandidats[index];
             defendersCandidats.RemoveAt(index);
             el.setRole(AIUnitRole.ATTACKER);
@@ -260,7 +259,7 @@ public class AIPlayerManager : PlayerManager
         // changes.
         while (elems.Count > 0)
         {
-            int ind = (int)(UnityEngine.Random.value * elems.Count);
+            int ind = Mathf.Min((int)(UnityEngine.Random.value * elems.Count), elems.Count - 1);
             listToSpawn.Add(elems[ind]);
             elems.RemoveAt(ind);
         }

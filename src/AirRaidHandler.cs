@@ -13,9 +13,10 @@ public class AirRaidHandler : StartableItem {
 	private PlayerManager owner;
 	
 	/// <summary>
-	/// Static, so each setAirRaid call scales the shared count again for every later raid.
+	/// Static base count, shared with the shop's description; each raid scales its own copy.
 	/// </summary>
 	public static float airRaidNumber = 5;
+	protected int bombsNumber;
 	protected float bombingRadius = 1;
 
 	protected float airRaidHeight = 10;
@@ -28,7 +29,7 @@ public class AirRaidHandler : StartableItem {
 		startPos = startP;
 		// Count and radius are scaled by the factor: 1.5 turns 5 bombs into 7 and radius 1 into
 		// 1.5.
-		airRaidNumber = (int) (factor * airRaidNumber);
+		bombsNumber = (int) (factor * airRaidNumber);
 		bombingRadius = factor*bombingRadius;
 
 		owner = pm;
@@ -37,7 +38,7 @@ public class AirRaidHandler : StartableItem {
 
 	public override void startItem () {
 		Vector3 shootDir = Vector3.zero;
-		for (int i=0; i<(int)airRaidNumber; i++) {
+		for (int i=0; i<bombsNumber; i++) {
 			Vector3 destPos = getRandomDestPos(transform.position);
 
 			// The direction comes from the first bomb only, running from startPos towards it with

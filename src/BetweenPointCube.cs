@@ -12,7 +12,7 @@ public class BetweenPointCube : MonoBehaviour {
 
 	private void Awake() {
 		// Running sums of the weights, e.g. 0.2, 0.5, 0.3 gives 0.2, 0.7, 1.0. The weights should
-		// add up to 1, else a roll above the last sum runs past the array.
+		// add up to 1, else a roll above the last sum takes the last area.
 		accumulateProbs = new float[areasProbability.Length]; 
 		accumulateProbs[0] = areasProbability[0];
 		for (int i = 1; i < areasProbability.Length; i++) {
@@ -32,7 +32,7 @@ public class BetweenPointCube : MonoBehaviour {
 		areaInd = 0;
 		// Picks the first area whose running sum reaches the roll, so each area is chosen in
 		// proportion to its weight.
-		while (rndm > accumulateProbs[areaInd]) {
+		while (areaInd < accumulateProbs.Length - 1 && rndm > accumulateProbs[areaInd]) {
 			areaInd = areaInd +1;
 		}
 

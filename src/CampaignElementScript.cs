@@ -30,10 +30,9 @@ public class CampaignElementScript : MonoBehaviour {
 	public void refreshState() {
 		if(isActive()) {
 			iconButton.SetState((int)UIButton.CONTROL_STATE.NORMAL);
+			iconButton.controlIsEnabled = true;
 		} else {
 			iconButton.SetState((int)UIButton.CONTROL_STATE.DISABLED);
-			// Once disabled the button is never re-enabled here, even if a later refresh finds the
-			// campaign active.
 			iconButton.controlIsEnabled = false;
 		}
 		

@@ -36,9 +36,9 @@ public class EnergyObject : MonoBehaviour {
 	
 	public void setValue(MapUnitGroup un) {
 		mapUnit = un;
-		// Reads the current width as full again, so calling this after the stripe has shrunk
-		// shortens the full width each time.
-		fullEnergyWidth = energyStripe.width;
+		// The full width is read only while the stripe has not been scaled yet.
+		if(!shown)
+			fullEnergyWidth = energyStripe.width;
 		float temp = getFactor();
 		energyStripe.width = temp;
 		energyStripe.SetSize(temp*fullEnergyWidth,energyStripe.height);

@@ -512,7 +512,7 @@ public class GameEngine : MonoBehaviour
 		guiController.showOptions(music,sound);
 		// The pause is delayed by half a second so the options panel and click sound can play
 		// before timeScale freezes time. Scaled waits elsewhere stall while timeScale is 0.
-		StartCoroutine(scheduledPause(0.5f));
+		StartCoroutine("scheduledPause", 0.5f);
 	}
 	IEnumerator scheduledPause(float tt){
 		yield return new WaitForSeconds(tt);
@@ -520,16 +520,18 @@ public class GameEngine : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// timeScale is restored before anything else so the game is not left frozen after the options
-	/// menu closes.
+	/// A pending pause is dropped and timeScale restored before anything else so the game is not
+	/// left frozen after the options menu closes.
 	/// </summary>
 	public void hideOptions(){
+		StopCoroutine("scheduledPause");
 		Time.timeScale=1;
 		playClick();
 		guiController.hideOptions();
 	}
 	public void backToLevelSelection(){
 		// Unpauses before loading, since a scene loaded while timeScale is 0 would start frozen.
+		StopCoroutine("scheduledPause");
 		Time.timeScale=1;
 		loadLevel(gameManager.selectCampaignLevelNumber);
 	}

@@ -233,6 +233,8 @@ public class InputHandler : MonoBehaviour {
             setCurrentState(InputHandlerState.FREE);
             return true;
         }
+        // A tap on a group that never left its selection collider ends without a path.
+        setCurrentState(InputHandlerState.FREE);
         return false;
     }
 

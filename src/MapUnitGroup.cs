@@ -834,7 +834,10 @@ public class MapUnitGroup : MonoBehaviour {
 		// Healing is capped at the maximum energy, which already includes the technology factor.
 		if(this.currentEnergy > getMaxEnergy())
 			currentEnergy = getMaxEnergy();
-		int forceGunsNumber = getGunsNumberForEnergy(currentEnergy);
+		// Guns, manpower and the next loss threshold come back together, never above the start.
+		int forceGunsNumber = Mathf.Min(getGunsNumberForEnergy(currentEnergy), startManpower);
+		manpower = forceGunsNumber;
+		nextDestroyValue = (manpower - 1) * gunDestroyedEnergyQuant;
 		if(modelHandler != null)
 			modelHandler.forceGunsNumber(forceGunsNumber);
 	}

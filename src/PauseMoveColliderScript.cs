@@ -18,9 +18,8 @@ public class PauseMoveColliderScript : MonoBehaviour {
 	}
 
 	void OnTriggerStay(Collider other) {
-		// && binds tighter than ||, so a UNIT_COLLIDER_TAG contact gets through even when this
-		// group is not moving.
-		if (thisGroup.isMoving() && other.gameObject.layer == GameEngine.UNIT_SELECTION_LAYER || other.gameObject.tag == GameEngine.UNIT_COLLIDER_TAG) {
+		// Only a moving group is blocked, by a contact on either the selection layer or the tag.
+		if (thisGroup.isMoving() && (other.gameObject.layer == GameEngine.UNIT_SELECTION_LAYER || other.gameObject.tag == GameEngine.UNIT_COLLIDER_TAG)) {
 			Transform tr;
 			for (tr = other.transform.parent; tr != null; tr = tr.parent) {
 				MapUnitGroup mp = tr.GetComponent<MapUnitGroup> ();

@@ -167,7 +167,7 @@ public class PlayerManager : MonoBehaviour {
     }
 
     protected virtual void handlePlayerManagerDataLoaded() {
-        gameEnginge.updatePlayerMoney(getMoney());
+        getGameEngine().updatePlayerMoney(getMoney());
         applyPlayerDataToGUI();
     }
 

@@ -129,6 +129,8 @@ public class RotatingGun : MonoBehaviour {
 
 	IEnumerator scheduledProjectileStart(float time, Transform pos, Transform enemy, MapUnitGroup unit) {
 		yield return new WaitForSeconds(time);
+		if (enemy == null)
+			yield break;
 		GameObject particle = (GameObject) Instantiate(shootParticle, pos.position, pos.rotation);
 		if (gunUsingProjectile) {
 			Projectile part = particle.GetComponent<Projectile>();
@@ -149,9 +151,7 @@ public class RotatingGun : MonoBehaviour {
 		if (gunRotating && !isInDefaultPosition) {
 			transform.localRotation = Quaternion.Slerp (transform.localRotation, 
 			                                                 defaultLocalRotation, Time.deltaTime * gunRotationSpeed);
-			// This compares a local target with the world rotation, so it only ends when those two
-			// frames line up.
-			if (Quaternion.Angle (defaultLocalRotation, transform.rotation) < backAngleDelta) {
+			if (Quaternion.Angle (defaultLocalRotation, transform.localRotation) < backAngleDelta) {
 				isInDefaultPosition = true;
 			}
 		}

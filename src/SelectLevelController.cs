@@ -150,9 +150,9 @@ public class SelectLevelController : MonoBehaviour
 			if (dif > currentBAckgroundTimeout)
 			{
 				this.lastChangeTime = Time.time;
-				// Random.value can return 1.0, which would give an index equal to Length; the cast
-				// truncates toward zero otherwise.
-				int num = (int)(UnityEngine.Random.value * this.mainMenuBackgroundColors.Length);
+				// Random.value can return 1.0, which would give an index equal to Length, so the
+				// index is capped at the last colour; the cast truncates toward zero otherwise.
+				int num = Mathf.Min((int)(UnityEngine.Random.value * this.mainMenuBackgroundColors.Length), this.mainMenuBackgroundColors.Length - 1);
 				Color color = this.mainMenuBackgroundColors[num];
 				// Only the first animation parameter of the first transition is recoloured, so the
 				// panel needs at least one of each.
@@ -217,7 +217,7 @@ public class SelectLevelController : MonoBehaviour
 			}
 			else
 			{
-				dotsButtons[i].SetState(2);
+				dotsButtons[i].SetState(1);
 			}
 		}
 	}

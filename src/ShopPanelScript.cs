@@ -113,9 +113,7 @@ public class ShopPanelScript : MonoBehaviour {
 		
 		PlayerManager player = gameEngine.getNormalPlayerManager();
 		
-		// Money must be strictly above the price, so a player with exactly spyPrice is sent to the
-		// buy-money question.
-		if(player.getMoney() > spyPrice) {
+		if(player.getMoney() >= spyPrice) {
 			player.spendMoney(spyPrice);
 			updateMoney(player.getMoney());
 			

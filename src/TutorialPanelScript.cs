@@ -54,6 +54,7 @@ public class TutorialPanelScript : MonoBehaviour {
 	}
 	
 	public void showTutorialPage(int index) {
+		this.stopCurrentAnimation();
 		currentPage = index;
 		panelManager.BringIn(index);
 		this.playCurrentPageAnimation();

@@ -157,14 +157,14 @@ public class UnitMovePath : MonoBehaviour
             float slop = (v2.z - v1.z) / (v2.x - v1.x);
             float newZ = slop * (bottomLeft.x - v1.x) + v1.z;
             candidats = new Vector3[4];
-            candidats[0] = new Vector3(bottomLeft.x, bottomLeft.y, newZ);
+            candidats[0] = new Vector3(bottomLeft.x, v1.y, newZ);
             newZ = slop * (topRight.x - v1.x) + v1.z;
-            candidats[1] = new Vector3(topRight.x, topRight.y, newZ);
+            candidats[1] = new Vector3(topRight.x, v1.y, newZ);
 
             float newX = (bottomLeft.z - v1.z) / slop + v1.x;
-            candidats[2] = new Vector3(newX, bottomLeft.y, bottomLeft.z);
+            candidats[2] = new Vector3(newX, v1.y, bottomLeft.z);
             newX = (topRight.z - v1.z) / slop + v1.x;
-            candidats[3] = new Vector3(newX, topRight.y, topRight.z);
+            candidats[3] = new Vector3(newX, v1.y, topRight.z);
         }
         float minDist = float.PositiveInfinity;
 

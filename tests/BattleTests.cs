@@ -20,6 +20,8 @@ public class BattleTests
 		Assert.Contains("[UnitInfo(Clone)]\n  Infantry: \"5\"\n  Vehicles: \"6\"\n  Planes: \"0\"\n  Buildings: \"8\"", game.Look());
 		game.Wait(5.6f);
 		Assert.DoesNotContain("[UnitInfo(Clone)]", game.Look());
+		game.Drag(new Vector2(200, 300), new Vector2(300, 400));
+		Assert.False(Host.Unit("GreenTank").hasReadyToGoPath());
 
 		game.Drag("GreenTank", NearRedBase);
 		Assert.True(Host.Unit("GreenTank").hasReadyToGoPath());

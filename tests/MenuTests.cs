@@ -42,7 +42,7 @@ public class MenuTests
 		Assert.Contains("button Campaign1\n  Stars: \"30 / 45\"\n  button Campaign2\n  Stars: \"0 / 45\"\n  button Campaign3 (disabled)", look);
 		game.Press("Dot2");
 		Assert.Equal(1, ((UIScrollList[])Object.FindObjectsOfType(typeof(UIScrollList)))[0].snappedItem);
-		Assert.Contains("radio Dot1 Disabled\n  radio Dot2 True", game.Look());
+		Assert.Contains("radio Dot1 False\n  radio Dot2 True", game.Look());
 		game.Press("Campaign3");
 		Assert.Contains("[Campaigns]", game.Look());
 		game.Press("Campaign2");

@@ -62,9 +62,11 @@ public class ScreensTests
 		string look = game.Look();
 		Assert.Contains("YourInfantry: \"LEVEL 1\"\n  EnemyInfantry: \"LEVEL 1\"", look);
 		Assert.Contains("ShopMoney: \"MONEY: $100\"", look);
-		game.Press("TechnologiesTab");
-		game.Press("SpyTab");
-		game.Press("Yes");
+		for (int i = 0; i < 2; i++) {
+			game.Press("TechnologiesTab");
+			game.Press("SpyTab");
+			game.Press("Yes");
+		}
 		Assert.Contains("DO YOU WANT TO GET MORE MONEY?", game.Look());
 		game.Press("No");
 
@@ -74,7 +76,7 @@ public class ScreensTests
 		GameEngine engine = Host.Engine();
 		engine.performInAppBuy(0, engine.inAppSuccess, engine.inAppFailure);
 		Assert.Contains("SORRY, THERE ARE SOME CONNECTION PROBLEMS", game.Look());
-		Assert.Equal(100, engine.getNormalPlayerManager().getMoney());
+		Assert.Equal(0, engine.getNormalPlayerManager().getMoney());
 	}
 
 	[Fact]
@@ -140,6 +142,7 @@ public class ScreensTests
 	[Fact]
 	public void AnAirRaidHurtsWhatItHitsAndHealthHealsOwnUnitsWithTheirGuns() {
 		Game game = Host.Start(prefs, level: Level2);
+		GameManager.findGameManager().getPlayerManagerData(PlayerColor.GREEN).technologyLevels.setTechnologyCounters(new[] { 1, 1, 10, 1, 1, 1, 1, 1 });
 		game.Press("GO");
 		MapUnitGroup red = Host.Unit("RedTank");
 		Vector2 at = Host.At(red.transform.position);
@@ -159,6 +162,13 @@ public class ScreensTests
 		Assert.Equal(3, model.guns.Count(g => g != null && !g.isDestroyed()));
 		Assert.NotNull(GameObject.Find("HealthEffect(Clone)"));
 		Assert.Contains("HEALTCount: \"1\"", game.Look());
+		infantry.hurtBy(5, null);
+		Assert.Equal(2, model.guns.Count(g => g != null && !g.isDestroyed()));
+
+		Host.Engine().handlePlayerLost();
+		game.Press("LostShop");
+		game.Press("EquipmentTab");
+		Assert.Contains("BombsInfo: \"DAMAGE 6 X 26 HP\"", game.Look());
 	}
 
 	[Fact]
@@ -180,6 +190,10 @@ public class ScreensTests
 		Assert.DoesNotContain("[Options]", game.Look());
 		game.Wait(0.5f);
 		Assert.NotEqual(p, Host.Unit("GreenTank").transform.position);
+		game.Press("OptionsButton");
+		game.Press("Resume");
+		game.Wait(0.6f);
+		Assert.Equal(1f, Time.timeScale);
 	}
 
 	[Fact]

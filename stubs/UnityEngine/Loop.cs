@@ -127,7 +127,7 @@ namespace UnityEngine
 
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 
-		static MethodInfo Find(Type t, string name) {
+		internal static MethodInfo Find(Type t, string name) {
 			string key = t.FullName + ":" + name;
 			MethodInfo m;
 			if (!methods.TryGetValue(key, out m)) {
@@ -218,6 +218,12 @@ namespace UnityEngine
 			Step(co);
 			if (!co.done) routines.Add(co);
 			return co;
+		}
+
+		internal static void StopRoutines(MonoBehaviour owner, string name) {
+			foreach (Coroutine co in routines) {
+				if (co.owner == owner && co.name == name) co.done = true;
+			}
 		}
 
 		// Runs the routine up to its next yield and notes what it waits for.

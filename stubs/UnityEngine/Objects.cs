@@ -243,6 +243,7 @@ namespace UnityEngine
 		internal float resumeAt;
 		internal int frame;
 		internal bool done;
+		internal string name;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine) {
 			this.owner = owner;
@@ -256,6 +257,15 @@ namespace UnityEngine
 		internal bool started;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Loop.StartRoutine(this, routine); }
+
+		// Started by name, so that StopCoroutine can stop it by that name.
+		public Coroutine StartCoroutine(string methodName, object value) {
+			Coroutine co = StartCoroutine((IEnumerator)Loop.Find(GetType(), methodName).Invoke(this, new[] { value }));
+			co.name = methodName;
+			return co;
+		}
+
+		public void StopCoroutine(string methodName) { Loop.StopRoutines(this, methodName); }
 
 		public void InvokeRepeating(string methodName, float time, float repeatRate) {
 			Loop.AddInvoke(this, methodName, time, repeatRate);
