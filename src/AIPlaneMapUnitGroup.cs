@@ -40,10 +40,10 @@ public class AIPlaneMapUnitGroup : AIMapUnitGroup {
 		// All points are flattened to GroundZeroLevel so the path stays in one horizontal plane.
 		pathPoints.Add(new Vector3(transform.position.x, GameEngine.GroundZeroLevel, transform.position.z));
 		
-		foreach (BetweenPointCube geticube in betweenAreas) {
+		foreach (BetweenPointCube area in betweenAreas) {
 			// The area index from getRandomPoint is not needed here.
-			int neki1 = 0;
-			pathPoints.Add(geticube.getRandomPoint(GameEngine.GroundZeroLevel, out neki1));
+			int areaIndex = 0;
+			pathPoints.Add(area.getRandomPoint(GameEngine.GroundZeroLevel, out areaIndex));
 		}
 		
 		foreach (Transform tr in targets) {

@@ -7,9 +7,9 @@ using UnityEngine;
 public class ComplexSpawnArea : BetweenPointCube {
 	public BetweenPointCube[] betweenAreas;
 	
-	public BetweenPointCube getRandomPointAndBetweenArea(float hh, out Vector3 pos) {
+	public BetweenPointCube getRandomPointAndBetweenArea(float height, out Vector3 pos) {
 		int index = 0;
-		pos = getRandomPoint(hh, out index);
+		pos = getRandomPoint(height, out index);
 		return betweenAreas[index];
 	}
 

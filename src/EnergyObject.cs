@@ -26,8 +26,8 @@ public class EnergyObject : MonoBehaviour {
 		// The stripe's width at this moment is kept as the full width, so it must be full-size
 		// when this is called.
 		fullEnergyWidth = energyStripe.width;
-		float temp = getFactor();
-		energyStripe.width = temp;
+		float factor = getFactor();
+		energyStripe.width = factor;
 		
 		energyPanel = GetComponent<UIPanel>();
 		energyPanel.BringIn();
@@ -39,9 +39,9 @@ public class EnergyObject : MonoBehaviour {
 		// The full width is read only while the stripe has not been scaled yet.
 		if(!shown)
 			fullEnergyWidth = energyStripe.width;
-		float temp = getFactor();
-		energyStripe.width = temp;
-		energyStripe.SetSize(temp*fullEnergyWidth,energyStripe.height);
+		float factor = getFactor();
+		energyStripe.width = factor;
+		energyStripe.SetSize(factor*fullEnergyWidth,energyStripe.height);
 		shown = true;
 	}
 	
@@ -69,8 +69,8 @@ public class EnergyObject : MonoBehaviour {
 	void Update () {
 		if (shown) {
 			updatePosition();
-			float temp = getFactor();
-			energyStripe.SetSize(temp*fullEnergyWidth,energyStripe.height);
+			float factor = getFactor();
+			energyStripe.SetSize(factor*fullEnergyWidth,energyStripe.height);
 		}
 	}
 }

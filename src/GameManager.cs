@@ -275,10 +275,10 @@ public class GameManager: MonoBehaviour
 		ChartBoostAndroid.init(chartboostId, chartboostSignature);
 	}
 	
-	protected void createObjectFromPRefabWithName(GameObject pref, string namee) {
+	protected void createObjectFromPRefabWithName(GameObject pref, string objectName) {
 		if(pref != null) {
 			GameObject go = (GameObject)GameObject.Instantiate(pref);
-			go.name = namee;	
+			go.name = objectName;	
 		}
 	}
 	public void showBanner() {
@@ -391,21 +391,21 @@ public class GameManager: MonoBehaviour
 	}
 	
 	public int getPassedLevelsNumber() {
-		int cou = 0;
+		int count = 0;
 		for(int i=0; i<campaignsPassedLevels.GetLength(0); i++) {
-			cou+=getPassedLevelsInCampaign(i);
+			count+=getPassedLevelsInCampaign(i);
 		}
-		return cou;
+		return count;
 	}
 	
 	public int getPassedLevelsInCampaign(int cid) {
-		int cou = 0;
+		int count = 0;
 		for(int i=0; i<campaignsPassedLevels[cid].Length; i++) {
 			if(campaignsPassedLevels[cid][i]!=-1) {
-				cou++;	
+				count++;	
 			}
 		}
-		return cou;
+		return count;
 	}
 	
 	public void loginToGameCenter() {

@@ -36,13 +36,13 @@ public class PlayerManager : MonoBehaviour {
 	}
 
     public  int getAliveUnitsNumber() {
-        int num = 0;
+        int count = 0;
         foreach (MapUnitGroup un in units) {
             if (un.isAlive())
-                num++;
+                count++;
         }
 
-        return num;
+        return count;
     }
 
     public float getInitialUnitsEnergy() {

@@ -152,8 +152,8 @@ public class SelectLevelController : MonoBehaviour
 				this.lastChangeTime = Time.time;
 				// Random.value can return 1.0, which would give an index equal to Length, so the
 				// index is capped at the last colour; the cast truncates toward zero otherwise.
-				int num = Mathf.Min((int)(UnityEngine.Random.value * this.mainMenuBackgroundColors.Length), this.mainMenuBackgroundColors.Length - 1);
-				Color color = this.mainMenuBackgroundColors[num];
+				int colorIndex = Mathf.Min((int)(UnityEngine.Random.value * this.mainMenuBackgroundColors.Length), this.mainMenuBackgroundColors.Length - 1);
+				Color color = this.mainMenuBackgroundColors[colorIndex];
 				// Only the first animation parameter of the first transition is recoloured, so the
 				// panel needs at least one of each.
 				this.backgroundMenuPanel.Transitions.list[0].animParams[0].color = color;
@@ -204,14 +204,14 @@ public class SelectLevelController : MonoBehaviour
 	{
 		GameObject gob = ((IUIObject)item).gameObject;
 		CampaignElementScript campaignEl = gob.GetComponent<CampaignElementScript>();
-		int num1 = campaignEl.campaignId;
+		int dotIndex = campaignEl.campaignId;
 		if (!campaignEl.isNormalCampaign)
 		{
-			num1 ++;
+			dotIndex ++;
 		}
 		for (int i = 0; i < dotsButtons.Length; i++)
 		{
-			if (num1 == i)
+			if (dotIndex == i)
 			{
 				dotsButtons[i].SetState(0);
 			}
