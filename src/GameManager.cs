@@ -705,8 +705,7 @@ public class GameManager: MonoBehaviour
 			// Player records follow the campNum campaign fields, so they start at index campNum+1.
 			// Each record is '|'-separated and starts with a PlayerColor name.
 			for(int i=campNum+1; i<arr.Length; i++) {
-				string aarr = arr[i];
-				string[] st = aarr.Split(new char[] {'|'});
+				string[] st = arr[i].Split(new char[] {'|'});
 				Debug.Log("Parsing enum: "+st[0]);
 				PlayerColor colPl = (PlayerColor)Enum.Parse(typeof(PlayerColor), st[0]);
 				PlayerManagerData playerData = getPlayerManagerData(colPl);

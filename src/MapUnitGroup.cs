@@ -582,8 +582,7 @@ public class MapUnitGroup : MonoBehaviour {
 		// The +1 counts the gun that is still partly charged. Example: energy 60 with a quant of
 		// 25 gives 60/25 = 2, plus 1, so 3 guns. This is also how increaseEnergy brings guns back
 		// after healing.
-		int gg = (int)(energy/gunDestroyedEnergyQuant) + 1;
-		return gg;
+		return (int)(energy/gunDestroyedEnergyQuant) + 1;
 	}
 
 	protected void decreaseEnergy(float val) {
@@ -713,7 +712,7 @@ public class MapUnitGroup : MonoBehaviour {
 	}
 
 	public float getMultiplayedFactorAgainstUnitType(UnitType type) {
-		return Mathf.RoundToInt((float)unitData.getHitEnergyValue(type) * this.unitTechnologyFactor);
+		return Mathf.RoundToInt(unitData.getHitEnergyValue(type) * this.unitTechnologyFactor);
 	}
 
 	public void playShootSound() {

@@ -202,7 +202,7 @@ public class SelectLevelController : MonoBehaviour
 	/// </summary>
 	public void SnapDone(IUIListObject item)
 	{
-		GameObject gob = ((IUIObject)item).gameObject;
+		GameObject gob = item.gameObject;
 		CampaignElementScript campaignEl = gob.GetComponent<CampaignElementScript>();
 		int dotIndex = campaignEl.campaignId;
 		if (!campaignEl.isNormalCampaign)
@@ -400,8 +400,7 @@ public class SelectLevelController : MonoBehaviour
 		returnPanel.BringIn();
 
 		// Roughly half of the entries from the menu may show an advert.
-		float num = UnityEngine.Random.value;
-		if (num < 0.5)
+		if (UnityEngine.Random.value < 0.5)
 		{
 			this.gameManager.showAdvertIfNeeded();
 		}
