@@ -85,17 +85,17 @@ public class SelectLevelController : MonoBehaviour
 		this.gameManager = GameManager.getGameManager(this.gameManagerPrefab);
 		scrollList.AddItemSnappedDelegate(new UIScrollList.ItemSnappedDelegate(SnapDone));
 
-		// Only the first dot starts selected (state 0); the rest start in state 1.
+		// Only the first dot starts selected (True); the rest start False.
 		for (int i = 0; i < dotsButtons.Length; i++)
 		{
 			dotsButtons[i].AddValueChangedDelegate(dotPressed);
 			if (i == 0)
 			{
-				dotsButtons[i].SetState(0);
+				dotsButtons[i].SetState((int)UIRadioBtn.CONTROL_STATE.True);
 			}
 			else
 			{
-				dotsButtons[i].SetState(1);
+				dotsButtons[i].SetState((int)UIRadioBtn.CONTROL_STATE.False);
 			}
 		}
 
@@ -128,12 +128,12 @@ public class SelectLevelController : MonoBehaviour
 		{
 			if (ob == dotsButtons[i])
 			{
-				dotsButtons[i].SetState(0);
+				dotsButtons[i].SetState((int)UIRadioBtn.CONTROL_STATE.True);
 				scrollList.ScrollToItem(i, 0.5f);
 			}
 			else
 			{
-				dotsButtons[i].SetState(1);
+				dotsButtons[i].SetState((int)UIRadioBtn.CONTROL_STATE.False);
 			}
 		}
 	}
@@ -213,11 +213,11 @@ public class SelectLevelController : MonoBehaviour
 		{
 			if (dotIndex == i)
 			{
-				dotsButtons[i].SetState(0);
+				dotsButtons[i].SetState((int)UIRadioBtn.CONTROL_STATE.True);
 			}
 			else
 			{
-				dotsButtons[i].SetState(1);
+				dotsButtons[i].SetState((int)UIRadioBtn.CONTROL_STATE.False);
 			}
 		}
 	}
@@ -424,27 +424,27 @@ public class SelectLevelController : MonoBehaviour
 		bool music = gameManager.isMusicPlaying();
 		bool sound = gameManager.isSoundPlaying();
 
-		// Button 0 is "on", button 1 is "off"; state 0 marks the selected one.
+		// Button 0 is "on", button 1 is "off"; True marks the selected one.
 		if (music)
 		{
-			musicBtns[0].SetState(0);
-			musicBtns[1].SetState(1);
+			musicBtns[0].SetState((int)UIRadioBtn.CONTROL_STATE.True);
+			musicBtns[1].SetState((int)UIRadioBtn.CONTROL_STATE.False);
 		}
 		else
 		{
-			musicBtns[1].SetState(0);
-			musicBtns[0].SetState(1);
+			musicBtns[1].SetState((int)UIRadioBtn.CONTROL_STATE.True);
+			musicBtns[0].SetState((int)UIRadioBtn.CONTROL_STATE.False);
 		}
 
 		if (sound)
 		{
-			soundBtns[0].SetState(0);
-			soundBtns[1].SetState(1);
+			soundBtns[0].SetState((int)UIRadioBtn.CONTROL_STATE.True);
+			soundBtns[1].SetState((int)UIRadioBtn.CONTROL_STATE.False);
 		}
 		else
 		{
-			soundBtns[1].SetState(0);
-			soundBtns[0].SetState(1);
+			soundBtns[1].SetState((int)UIRadioBtn.CONTROL_STATE.True);
+			soundBtns[0].SetState((int)UIRadioBtn.CONTROL_STATE.False);
 		}
 
 		showPanel(optionsPanel);
